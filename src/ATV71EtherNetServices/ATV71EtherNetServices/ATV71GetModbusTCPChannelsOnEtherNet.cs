@@ -61,9 +61,9 @@ namespace ATV71EtherNetServices
                 string[] iOAOutputs = new string[10];
 
                 bool isPDIAssigned = false;
-                bool isPIDAssigned = false;
+                bool isPDOAssigned = false;
 
-                #region PDI / PID
+                #region PDI / PDO
 
                 //Affection des "Process Data"
 
@@ -87,7 +87,7 @@ namespace ATV71EtherNetServices
                         if (stringiOAO != null && stringiOAO != " ")
                         {
                             iOAOutputs[iopdx - 1] = stringiOAO;
-                            isPIDAssigned = true; //Au moins 1 PID est affecté
+                            isPDOAssigned = true; //Au moins 1 PDO est affecté
                         }
                     }
                 }
@@ -103,7 +103,7 @@ namespace ATV71EtherNetServices
                 xmlWriter.WriteStartDocument();
                 xmlWriter.WriteStartElement("ModbusTCPChannels");
 
-                if (isPIDAssigned || isPDIAssigned)//Si au moins un PDI ou PID est affecté on gère le "mapping" de ces variables
+                if (isPDOAssigned || isPDIAssigned)//Si au moins un PDI ou PDO est affecté on gère le "mapping" de ces variables
                 {
                     string currentTag = "";
                     ushort currentAddress = 0;
