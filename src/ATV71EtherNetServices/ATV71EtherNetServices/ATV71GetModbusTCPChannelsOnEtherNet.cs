@@ -122,8 +122,7 @@ namespace ATV71EtherNetServices
                                 //Trou dans le mapping
                                 currentTag = Resource.CHANNEL_NOT_ASSIGNED + "_" + firstEmptyAddress;
                                 currentAddress = firstEmptyAddress;
-                                string id = input_id + firstEmptyAddress;
-                                this.UpdateChannelAttributes(input, currentAddress, xmlWriter, currentTag, id, isParameterSigned);
+                                this.UpdateChannelAttributes(input, currentAddress, xmlWriter, currentTag, input_id + firstEmptyAddress, isParameterSigned);
                                 firstEmptyAddress++;
                             }
 
@@ -135,8 +134,7 @@ namespace ATV71EtherNetServices
                                 isParameterSigned = m_ParametersManager.GetParameterSignedStatus(currentTag);
                             }
                             currentAddress = i;
-                            string id1 = input_id + i;
-                            this.UpdateChannelAttributes(input, currentAddress, xmlWriter, currentTag, id1, isParameterSigned);
+                            this.UpdateChannelAttributes(input, currentAddress, xmlWriter, currentTag, input_id + i, isParameterSigned);
                             firstEmptyAddress = 0;
                         }
                         else if (firstEmptyAddress == 0)
@@ -159,8 +157,7 @@ namespace ATV71EtherNetServices
                                 //Trou dans le mapping
                                 currentTag = Resource.CHANNEL_NOT_ASSIGNED + "_" + firstEmptyAddress;
                                 currentAddress = firstEmptyAddress;
-                                string id = output_id + firstEmptyAddress;
-                                this.UpdateChannelAttributes(output, currentAddress, xmlWriter, currentTag, id, isParameterSigned);
+                                this.UpdateChannelAttributes(output, currentAddress, xmlWriter, currentTag, output_id + firstEmptyAddress, isParameterSigned);
                                 firstEmptyAddress++;
                             }							
 
@@ -172,8 +169,7 @@ namespace ATV71EtherNetServices
                                 isParameterSigned = m_ParametersManager.GetParameterSignedStatus(currentTag);
                             }
                             currentAddress = i;
-                            string id1 = output_id + i;
-                            this.UpdateChannelAttributes(output, currentAddress, xmlWriter, currentTag, id1, isParameterSigned);
+                            this.UpdateChannelAttributes(output, currentAddress, xmlWriter, currentTag, output_id + i, isParameterSigned);
                             firstEmptyAddress = 0;
                         }
                         else if (firstEmptyAddress == 0)
